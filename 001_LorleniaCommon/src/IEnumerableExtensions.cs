@@ -6,7 +6,7 @@ namespace Lorlenia.Common
 {
   public static class IEnumerableExtensions
   {
-    public static int FindIndex<T>(IEnumerable<T> sequence, Predicate<T> finder)
+    public static int FindIndex<T>(this IEnumerable<T> sequence, Predicate<T> finder)
     {
       int num = sequence.TakeWhile<T>((Func<T, bool>) (item => !finder(item))).Count<T>();
       // No match makes TakeWhile consume all items, so the count equals the length.
@@ -16,7 +16,7 @@ namespace Lorlenia.Common
         return num;
     }
 
-    public static int FindIndex<T>(IEnumerable<T> sequence, int startIndex, Predicate<T> finder)
+    public static int FindIndex<T>(this IEnumerable<T> sequence, int startIndex, Predicate<T> finder)
     {
       int c = 0;
       // The first startIndex items are passed over without calling finder.
@@ -36,7 +36,7 @@ namespace Lorlenia.Common
         return num;
     }
 
-    public static int FindLastIndex<T>(IEnumerable<T> sequence, Predicate<T> finder)
+    public static int FindLastIndex<T>(this IEnumerable<T> sequence, Predicate<T> finder)
     {
       // Counts unmatched items from the end. With 5 items and no match this gives 5 - 1 - 5 = -1.
       // A match at index 3 gives 5 - 1 - 1 = 3.
@@ -47,7 +47,7 @@ namespace Lorlenia.Common
         return num;
     }
 
-    public static int FindLastIndex<T>(IEnumerable<T> sequence, int startIndex, Predicate<T> finder)
+    public static int FindLastIndex<T>(this IEnumerable<T> sequence, int startIndex, Predicate<T> finder)
     {
       int num1 = sequence.Count<T>() - 1;
       // num1 tracks the index of the item being visited from the end. Items above startIndex pass
