@@ -29,7 +29,7 @@ namespace Lorlenia.ServiceObjects
         {
             this.MySerialPort = new SerialPort
             {
-                BaudRate = 0x1c200
+                BaudRate = 115200
             };
             this.MyTimer = new System.Timers.Timer
             {
@@ -86,7 +86,7 @@ namespace Lorlenia.ServiceObjects
                         // The receive buffer is always rebuilt so it begins at the first STX (2);
                         // bytes before it are dropped, and a buffer with no STX is cleared
                         // entirely.
-                        int index0 = source.FindIndex(item => (item == 2));
+                        int index0 = source.FindIndex(item => (item == (byte)ASCII_ControlChars.STX));
                         if (index0 < 0)
                         {
                             Array.Resize<byte>(ref this.IncommingBuffer, 0);
@@ -139,7 +139,7 @@ namespace Lorlenia.ServiceObjects
             string str = this.MySerialPort.ReadExisting();
             // Collects replies until one ends in a line feed or 250 ms pass; the reply text is not
             // inspected, so a timeout is not reported.
-            while (!(Operators.CompareString(Strings.Right(str, 1), Conversions.ToString('\n'), false) == 0) && (watch.ElapsedMilliseconds <= 250L))
+            while (!(Operators.CompareString(Strings.Right(str, 1), Conversions.ToString('\n'), false) == 0) && (watch.ElapsedMilliseconds <= TIMEOUT))
             {
                 str = str + this.MySerialPort.ReadExisting();
             }
@@ -190,7 +190,7 @@ namespace Lorlenia.ServiceObjects
             this.LastCommand = command;
             // Commands are framed as STX, the command text, then ETX, the same framing GetMessages
             // expects on input.
-            this.MySerialPort.Write(ToASCII(2) + command + ToASCII(3));
+            this.MySerialPort.Write(ToASCII((byte)ASCII_ControlChars.STX) + command + ToASCII((byte)ASCII_ControlChars.ETX));
         }
 
         private char ToASCII(byte value)
