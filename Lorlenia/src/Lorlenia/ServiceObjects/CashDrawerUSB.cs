@@ -72,7 +72,6 @@ namespace Lorlenia.ServiceObjects
         {
             checked
             {
-                List<string> results2;
                 List<string> results = new List<string>();
                 try
                 {
@@ -82,11 +81,10 @@ namespace Lorlenia.ServiceObjects
                     Array.Copy(buffer, 0, this.IncommingBuffer, this.IncommingBuffer.Count<byte>() - buffer.Count<byte>(), buffer.Count<byte>());
                     while (true)
                     {
-                        byte[] source = this.IncommingBuffer;
                         // The receive buffer is always rebuilt so it begins at the first STX (2);
                         // bytes before it are dropped, and a buffer with no STX is cleared
                         // entirely.
-                        int index0 = source.FindIndex(item => (item == (byte)ASCII_ControlChars.STX));
+                        int index0 = this.IncommingBuffer.FindIndex(item => (item == (byte)ASCII_ControlChars.STX));
                         if (index0 < 0)
                         {
                             Array.Resize<byte>(ref this.IncommingBuffer, 0);
@@ -95,10 +93,9 @@ namespace Lorlenia.ServiceObjects
                         Array.Copy(this.IncommingBuffer, index0, this.IncommingBuffer, 0, this.IncommingBuffer.Count<byte>() - index0);
                         Array.Resize<byte>(ref this.IncommingBuffer, this.IncommingBuffer.Count<byte>() - index0);
                         index0 = 0;
-                        byte[] buffer3 = this.IncommingBuffer;
                         // With no ETX yet, the partial frame stays in IncommingBuffer so the next
                         // call can complete it; nothing from it is returned.
-                        int etxIndex = buffer3.FindIndex(item => (item == (byte)ASCII_ControlChars.ETX));
+                        int etxIndex = this.IncommingBuffer.FindIndex(item => (item == (byte)ASCII_ControlChars.ETX));
                         if (etxIndex < 0)
                         {
                             break;
@@ -126,8 +123,7 @@ namespace Lorlenia.ServiceObjects
                     Debug.Print(ex.Message.ToString());
                     ProjectData.ClearProjectError();
                 }
-                results2 = results;
-                return results2;
+                return results;
             }
         }
 
