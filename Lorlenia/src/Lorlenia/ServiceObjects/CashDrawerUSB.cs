@@ -144,7 +144,7 @@ namespace Lorlenia.ServiceObjects
         public override void Open()
         {
             string lclDevicePath = base.DevicePath.ToUpper();
-            bool isOpen = false;
+            bool portFound = false;
             base.Properties.CapStatus = true;
             // The port is opened only when the device path matches an existing port name, compared
             // case-insensitively; an empty path or an unmatched name leaves the service closed
@@ -156,12 +156,12 @@ namespace Lorlenia.ServiceObjects
                     if (Operators.CompareString(pName.ToUpper(),lclDevicePath, false)
                          == 0)
                     {
-                        isOpen = true;
+                        portFound = true;
                         break;
                     }
                 }
             }
-            if (isOpen)
+            if (portFound)
             {
                 try
                 {
